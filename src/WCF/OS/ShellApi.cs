@@ -65,6 +65,7 @@ namespace WCF.OS
         /// Declared as a class so it is marshalled by reference, giving the native call a pointer
         /// it can write hProcess back into.
         /// </summary>
+        [StructLayout(LayoutKind.Sequential)]
         private class SHELLEXECUTEEX
         {
             /// <summary>
