@@ -11,10 +11,10 @@ namespace WCF.OS
 		{
 			get
 			{
-				// CodeBase can carry a "file:\" prefix, which is stripped so callers get a plain
-				// directory path.
+				// CodeBase is a file URI: its folder keeps a "file:\" prefix on Windows and a "file:"
+				// one under Mono, which is stripped so callers get a plain directory path.
 				string path = Path.GetDirectoryName(AppFileName);
-				path = path.Replace(@"file:\", "");
+				path = path.Replace(@"file:\", "").Replace("file:", "");
 				return path;
 			}
 		}
