@@ -3,7 +3,6 @@ export LD_LIBRARY_PATH := $(CURDIR)/stubs/coredll:$(LD_LIBRARY_PATH)
 
 build:
 	gcc -shared -fPIC -o stubs/coredll/libcoredll.so stubs/coredll/coredll.c
-	dotnet build src/AlcStarter
 	dotnet build tests
 
 test: build

@@ -38,12 +38,13 @@ namespace Tests
             using (new Scratch("/Storage/windows/StartUp"))
             {
                 string shortcut = "/Storage/windows/StartUp/wcfTest.lnk";
-                string target = "\"" + @"\Program Files\ALC2007\wcfTest.exe" + "\"";
-                ShellApi.AutoStart(@"\Program Files\ALC2007\wcfTest.exe", true);
+                string file = @"\Program Files\ALC2007\wcfTest.exe";
+                string target = "\"" + file + "\"";
+                ShellApi.AutoStart(file, true);
                 Assert.Equal(target.Length + "#" + target, File.ReadAllText(shortcut));
                 ShellApi.AutoStart(@"\Other\wcfTest.exe", true);
                 Assert.Equal(target.Length + "#" + target, File.ReadAllText(shortcut));
-                ShellApi.AutoStart(@"\Program Files\ALC2007\wcfTest.exe", false);
+                ShellApi.AutoStart(file, false);
                 Assert.False(File.Exists(shortcut));
             }
         }
