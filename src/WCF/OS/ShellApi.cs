@@ -24,7 +24,7 @@ namespace WCF.OS
         [DllImport("coredll.dll", SetLastError = true)]
         internal static extern IntPtr OpenProcess(uint fdwAccess, bool fInherit, int IDProcess);
 
-        [DllImport("coredll.dll", EntryPoint = "SHGetSpecialFolderPath")]
+        [DllImport("coredll.dll", EntryPoint = "SHGetSpecialFolderPath", SetLastError = true)]
         private static extern bool SHGetSpecialFolderPath(int hwndOwner, StringBuilder lpszPath, CSIDL nFolder, bool fCreate);
 
         public enum CSIDL
@@ -140,7 +140,7 @@ namespace WCF.OS
             {
                 // Access right 1 is the terminate right; the argument is treated as a process id.
                 IntPtr hwndClose = OpenProcess(1, false, (int)processId);
-                if (hwndClose != (IntPtr)(-1))
+                if (hwndClose != IntPtr.Zero)
                 {
                     flStatus = TerminateProcess(hwndClose, 0);
                     CloseHandle(hwndClose);
