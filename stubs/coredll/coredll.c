@@ -1,6 +1,7 @@
 /* A plain stand-in for the Windows CE device's coredll.dll, built as libcoredll.so so that
  * Mono loads it for "coredll.dll" and "coredll". The device is this machine: a CE path maps to
  * this machine's file system with '\' turned into '/' from the root, as MONO_IOMAP=all does. */
+#include <errno.h>
 #include <signal.h>
 #include <spawn.h>
 #include <stdint.h>
@@ -93,7 +94,7 @@ int SHGetSpecialFolderPath(void *hwnd, char *path, int csidl, int create)
     case 20: folder = "\\Windows\\Fonts"; break;
     case 36: folder = "\\Windows"; break;
     case 38: folder = "\\Program Files"; break;
-    default: return 0;
+    default: errno = EINVAL; return 0;
     }
     strcpy(path, folder);
     return 1;
