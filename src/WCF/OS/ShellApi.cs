@@ -50,9 +50,9 @@ namespace WCF.OS
         }
         private static IntPtr localAlloc(MemoryAllocFlags uFlags, int uBytes)
         {
-            // Zero-initialised memory (0x0040) keeps the last two bytes zero, which Start relies
-            // on as the string terminator.
-            IntPtr intPointer = LocalAlloc(0x0040, (uint)uBytes);
+            // Zero-initialised memory keeps the last two bytes zero, which Start relies on as the
+            // string terminator.
+            IntPtr intPointer = LocalAlloc((uint)MemoryAllocFlags.ZeroInit, (uint)uBytes);
             if (intPointer == IntPtr.Zero)
                 throw new Exception("Out of memory!");
 
