@@ -61,7 +61,7 @@ namespace AlcStarter
         {
             // A nonzero return means failure; POWER_FORCE applies the on-state without waiting for
             // other components.
-            if (SetSystemPowerState((IntPtr)0, POWER_ON, POWER_FORCE) != 0)
+            if (SetSystemPowerState(IntPtr.Zero, POWER_ON, POWER_FORCE) != 0)
             {
                 throw new Exception("Error code : " + Marshal.GetLastWin32Error().ToString());
             }
