@@ -139,11 +139,11 @@ namespace WCF.OS
             try
             {
                 // Access right 1 is the terminate right; the argument is treated as a process id.
-                IntPtr hwndClose = OpenProcess(1, false, (int)processId);
-                if (hwndClose != IntPtr.Zero)
+                IntPtr processHandle = OpenProcess(1, false, (int)processId);
+                if (processHandle != IntPtr.Zero)
                 {
-                    flStatus = TerminateProcess(hwndClose, 0);
-                    CloseHandle(hwndClose);
+                    flStatus = TerminateProcess(processHandle, 0);
+                    CloseHandle(processHandle);
                 }
 
                 return flStatus;
