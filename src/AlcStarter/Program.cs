@@ -26,15 +26,15 @@ namespace AlcStarter
             {
                 PowerOn();
                string[] cardNames = Storage.GetCardNames();
-               ArrayList validPrograms = new ArrayList(cardNames.Length + 1);
+               ArrayList roots = new ArrayList(cardNames.Length + 1);
                string prefix = ShellApi.GetSpecialFolderPath(ShellApi.CSIDL.PROGRAM_FILES);
                // The empty prefix is tried first, so internal memory wins over any card; cards
                // follow in enumeration order.
-               validPrograms.Add(@"");
-               validPrograms.AddRange(cardNames);
+               roots.Add(@"");
+               roots.AddRange(cardNames);
                
                string execFile = "";
-               foreach (string path in validPrograms)
+               foreach (string path in roots)
                {                           
                     // The special-folder path starts with a backslash, so "\Storage Card" +
                     // "\Program Files" gives a full card path.
